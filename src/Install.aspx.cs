@@ -1,0 +1,82 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+
+namespace Book
+{
+    public class Install : System.Web.UI.Page
+    {
+        protected HtmlForm form1;
+        protected RadioButton Radio1;
+        protected TextBox txtIP;
+        protected RequiredFieldValidator RequiredFieldValidator6;
+        protected TextBox txtDB;
+        protected RequiredFieldValidator RequiredFieldValidator9;
+        protected TextBox txtName;
+        protected RequiredFieldValidator RequiredFieldValidator7;
+        protected TextBox txtPwd;
+        protected RequiredFieldValidator RequiredFieldValidator8;
+        protected Button btnSave;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+
+        }
+
+        protected void btnSave_Click(object sender, EventArgs e)
+        {
+            string path = Server.MapPath("web.config");
+            string key;
+            System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
+            try
+            {
+                xmlDoc.Load(path);
+            }
+            catch
+            {
+                Response.Write("<script>alert('请检查 Web.config 文件是否存在!')</script>");
+                return;
+            }
+
+            System.Xml.XmlNodeList nodeList = xmlDoc.DocumentElement.ChildNodes;
+            foreach (System.Xml.XmlElement element in nodeList)
+            {
+                if (element.Name == "appSettings")
+                {
+                    System.Xml.XmlNodeList nodeList2 = element.ChildNodes;
+                    if (nodeList2.Count > 0)
+                    {
+                        foreach (System.Xml.XmlElement element2 in nodeList2)
+                        {
+                            key = element2.Attributes["key"].InnerXml;
+                            switch (key)
+                            {
+                                case "ConnectionString":
+                                    System.Xml.XmlAttribute value = element2.Attributes["value"];
+                                    value.Value = "Data Source=" + txtIP.Text.Trim() + ";Initial Catalog=" + txtDB.Text.Trim() + ";User Id=" + txtName.Text.Trim() + ";Password=" + txtPwd.Text.Trim() + ";";
+                                    break;
+                                default:
+                                    break;
+                            }
+                        }
+                    }
+                    break;
+                }
+            }
+            try
+            {
+                xmlDoc.Save(path);
+            }
+            catch
+            {
+                Response.Write("<script>alert('写文件时错误,请检查 Web.config 文件是否有写的权限!')</script>");
+                return;
+            }
+            Response.Redirect("Default.aspx");
+        }
+    }
+}

@@ -1,0 +1,203 @@
+using System;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Web.UI.HtmlControls;
+using System.Xml;
+
+namespace Book.admin
+{
+    public class Main : System.Web.UI.Page
+    {
+        public XmlDocument xmlDoc;
+        protected HtmlForm form1;
+        protected HtmlInputHidden BIDs;
+        protected GridView GridView_Book;
+        protected TextBox txtBookTitle;
+        protected HtmlTextArea editor_id;
+        protected Button btnadd;
+        protected Button btnRss;
+        protected ObjectDataSource ObjectData;
+
+        protected void Page_Load(object sender, EventArgs e)
+        {
+            if (!IsPostBack)
+            {
+                if (Session["LOGIN"] == null)
+                {
+                    Response.Redirect("~/index.aspx");
+                }
+            }
+        }
+
+        /// <summary>
+        /// 创建Rss.xml
+        /// </summary>
+        public void Rss()
+        {
+            del();
+            string sy = SqlHelper.GetConfigString("WebSystemWJT");
+            string url = HttpContext.Current.Request.Url.Host;
+            r(url);
+            foreach (Books bk in BookService.selete(""))
+            {
+                string path = Server.MapPath("~/Rss.xml");
+                xmlDoc = new XmlDocument();
+                xmlDoc.Load(path);
+                XmlNode node = xmlDoc.SelectSingleNode("rss");
+                XmlNode rss1 = node.SelectSingleNode("channel");
+                XmlElement item = xmlDoc.CreateElement("item");
+
+                XmlElement title = xmlDoc.CreateElement("title");
+                title.InnerText = bk.Btitle;
+                item.AppendChild(title);
+
+                XmlElement link1 = xmlDoc.CreateElement("link");
+                if (sy == "True")
+                {
+                    link1.InnerText = "http://" + url + "/book/" + bk.BID + ".html";
+                }
+                else
+                {
+                    link1.InnerText = "http://" + url + "/Book.aspx?BID=" + bk.BID;
+                }
+                item.AppendChild(link1);
+
+                XmlElement author = xmlDoc.CreateElement("author");
+                author.InnerText = SqlHelper.GetConfigString("BookAuthor");
+                item.AppendChild(author);
+
+                XmlElement pubDate = xmlDoc.CreateElement("pubDate");
+                pubDate.InnerText = DateTime.Now.ToString();
+                item.AppendChild(pubDate);
+
+                XmlElement description = xmlDoc.CreateElement("description");
+                if (bk.BContent.Length > 100)
+                {
+                    description.InnerText = bk.BContent.Substring(0, 100);
+                }
+                else
+                {
+                    description.InnerText = bk.BContent;
+                }
+                item.AppendChild(description);
+
+                rss1.AppendChild(item);
+
+                xmlDoc.Save(path);
+            }
+        }
+
+        /// <summary>
+        /// 创建Rss.xml的channel节点
+        /// </summary>
+        public void r(string url)
+        {
+            string path = Server.MapPath("~/Rss.xml");
+            xmlDoc = new XmlDocument();
+            xmlDoc.Load(path);
+            XmlNode node = xmlDoc.SelectSingleNode("rss");
+
+            XmlElement rss1 = xmlDoc.CreateElement("channel");
+
+            XmlElement title = xmlDoc.CreateElement("title");
+            title.InnerText = SqlHelper.GetConfigString("BookName") + " - " + SqlHelper.GetConfigString("BookAuthor") + " - 【FENLEREL】单本小说管理系统";
+            rss1.AppendChild(title);
+
+            XmlElement link = xmlDoc.CreateElement("link");
+            link.InnerText = "http://"+url;
+            rss1.AppendChild(link);
+
+            XmlElement desc = xmlDoc.CreateElement("description");
+            desc.InnerText = SqlHelper.GetConfigString("BookDesc");
+            rss1.AppendChild(desc);
+
+            node.AppendChild(rss1);
+            xmlDoc.Save(path);
+        }
+        /// <summary>
+        /// 删除Rss.xml中的channel节点
+        /// </summary>
+        public void del()
+        {
+            try
+            {
+                string path = Server.MapPath("~/Rss.xml");
+                xmlDoc = new XmlDocument();
+                xmlDoc.Load(path);
+                XmlNode node = xmlDoc.SelectSingleNode("rss");
+                XmlNodeList dd = xmlDoc.SelectNodes("//channel");
+                foreach (XmlNode link in dd)
+                {
+                    node.RemoveChild(link);
+                }
+                xmlDoc.Save(path);
+            }
+            catch (System.Exception)
+            {
+
+                Response.Write("<script>alert('Rss.xml文件没有可写权限')</script>");
+            }
+
+        }
+
+        /// <summary>
+        /// 操作章节
+        /// </summary>
+        protected void btnadd_Click(object sender, EventArgs e)
+        {
+            string title = txtBookTitle.Text;
+            string content = editor_id.Value;
+            content = content.Replace("'", " ");
+            Books bk ;
+            if (btnadd.Text == "添加章节")
+            {
+                bk = new Books() { Btitle = title, BContent = content };
+                BookService.add(bk);
+            }
+            else
+            {
+                bk = new Books() { BID = Convert.ToInt32(BIDs.Value), Btitle = title, BContent = content };
+                BookService.update(bk);
+            }
+            Rss();
+            Response.Redirect("Main.aspx");
+            
+        }
+
+        /// <summary>
+        /// 执行行中的命令
+        /// </summary>
+        protected void GridView_Book_RowCommand(object sender, GridViewCommandEventArgs e)
+        {
+            if (e.CommandName == "ed")
+            {
+                btnadd.Text = "修改章节";
+                BIDs.Value = Convert.ToString(e.CommandArgument);
+
+                Books book = BookService.selete(Convert.ToInt32(e.CommandArgument));
+                if (book != null)
+                {
+                    txtBookTitle.Text = book.Btitle;
+                    editor_id.Value = book.BContent;
+                }
+            }
+            if (e.CommandName == "del")
+            {
+                int BID = Convert.ToInt32(e.CommandArgument);
+                BookService.delete(BID);
+                Response.Redirect("Main.aspx");
+            }
+        }
+
+        /// <summary>
+        /// 生成RSS订阅
+        /// </summary>
+        protected void btnRss_Click(object sender, EventArgs e)
+        {
+            Rss();
+        }
+    }
+}
