@@ -47,7 +47,7 @@ class SqlServer
                     else if (type == 0x01) Execute(db, Encoding.Unicode.GetString(msg, Headers(msg), msg.Length - Headers(msg)), null, reply);
                     else if (type == 0x03) Rpc(db, msg, reply);
                     else continue;
-                    WriteMessage(net, 0x04, reply.ToArray());
+                    WriteMessage(net, reply.ToArray());
                 }
             }
         }
@@ -79,14 +79,14 @@ class SqlServer
         return true;
     }
 
-    static void WriteMessage(Stream net, int type, byte[] data)
+    static void WriteMessage(Stream net, byte[] data)
     {
         int offset = 0;
         do
         {
             int n = Math.Min(4088, data.Length - offset);
             bool last = offset + n == data.Length;
-            net.Write(new byte[] { (byte)type, (byte)(last ? 1 : 0), (byte)((n + 8) >> 8), (byte)(n + 8), 0, 0, 1, 0 }, 0, 8);
+            net.Write(new byte[] { 4, (byte)(last ? 1 : 0), (byte)((n + 8) >> 8), (byte)(n + 8), 0, 0, 1, 0 }, 0, 8);
             net.Write(data, offset, n);
             offset += n;
         } while (offset < data.Length);
@@ -100,7 +100,7 @@ class SqlServer
         db.Open();
         using (var cmd = new SqliteCommand("ATTACH DATABASE @file AS dbo", db))
         {
-            cmd.Parameters.AddWithValue("@file", Path.Combine(dataFolder, (database == "" ? "master" : database) + ".db"));
+            cmd.Parameters.AddWithValue("@file", Path.Combine(dataFolder, database + ".db"));
             cmd.ExecuteNonQuery();
         }
         var w = new BinaryWriter(reply, Encoding.Unicode);
