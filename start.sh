@@ -3,8 +3,9 @@
 # the stand-in on SQLPORT with its files in DATA, fastcgi-mono-server4 on PORT+9000, nginx in front.
 # Usage: bash start.sh [WEBROOT=src] [PORT=80] [SQLPORT=1433] [DATA=data]
 set -e
-cd "$(dirname "$0")"
-root=$(realpath "${1:-src}") port=${2:-80} sqlport=${3:-1433} data=$(realpath -m "${4:-data}")
+here=$(dirname "$0")
+root=$(realpath "${1:-$here/src}") port=${2:-80} sqlport=${3:-1433} data=$(realpath -m "${4:-$here/data}")
+cd "$here"
 dotnet build src -v q -nologo > /dev/null
 mkdir -p stubs/bin "$data"
 mcs -nologo -out:stubs/bin/SqlServer.exe -r:System.Data -r:Mono.Data.Sqlite stubs/SqlServer.cs
