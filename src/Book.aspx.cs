@@ -38,7 +38,7 @@ namespace Book
             }
             catch (System.Exception)
             {
-                Response.Write("<script>alert('对不起,请您不要尝试破坏程序');document.location.replace(location.href);</script>");
+                Response.Write("<script>alert('对不起,请您不要尝试破坏程序');document.location.replace('/index.aspx');</script>");
             }
             return 0;
         }
@@ -58,7 +58,7 @@ namespace Book
                 }
                 else
                 {
-                    Response.Write("<script>alert('对不起,找不到该章节,请联系管理员');document.location.replace(location.href);</script>");
+                    Response.Write("<script>alert('对不起,找不到该章节,请联系管理员');document.location.replace('/index.aspx');</script>");
                 }
             }
             catch (System.Exception)
@@ -83,7 +83,7 @@ namespace Book
                 }
                 else
                 {
-                    Response.Write("<script>alert('对不起,找不到该章节,请联系管理员');document.location.replace(location.href);</script>");
+                    Response.Write("<script>alert('对不起,找不到该章节,请联系管理员');document.location.replace('/index.aspx');</script>");
                 }
             }
             catch (System.Exception)

@@ -36,7 +36,7 @@ namespace Book
             DbParameter[] parms = { new SqlParameter("@Btitle", bk.Btitle ?? ""), new SqlParameter("@Bcontent", bk.BContent ?? "") };
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.AppSettings["ConnectionString"]))
             {
-                return Convert.ToInt32(AdoBase.ExecuteScalar(sql, CommandType.Text, parms, conn, null));
+                return AdoBase.ExecuteNoneQuery(sql, CommandType.Text, parms, conn, null);
             }
         }
 

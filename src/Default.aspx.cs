@@ -30,7 +30,10 @@ namespace Book
 
         protected void Page_Load(object sender, EventArgs e)
         {
-
+            if (SqlHelper.GetConfigString("BookUserName") != "" && Session["LOGIN"] == null)
+            {
+                Response.Redirect("~/index.aspx");
+            }
         }
 
         protected void btnNew_Click(object sender, EventArgs e)
@@ -47,12 +50,12 @@ namespace Book
                 return;
             }
 
-            XmlNodeList nodeList = xmlDoc.DocumentElement.ChildNodes;
+            XmlNodeList nodeList = xmlDoc.DocumentElement.SelectNodes("*");
             foreach (XmlElement element in nodeList)
             {
                 if (element.Name == "appSettings")
                 {
-                    XmlNodeList nodeList2 = element.ChildNodes;
+                    XmlNodeList nodeList2 = element.SelectNodes("*");
                     if (nodeList2.Count > 0)
                     {
                         foreach (XmlElement element2 in nodeList2)

@@ -24,7 +24,10 @@ namespace Book
 
         protected void Page_Load(object sender, EventArgs e)
         {
-
+            if (SqlHelper.GetConfigString("BookUserName") != "" && Session["LOGIN"] == null)
+            {
+                Response.Redirect("~/index.aspx");
+            }
         }
 
         protected void btnSave_Click(object sender, EventArgs e)
@@ -42,12 +45,12 @@ namespace Book
                 return;
             }
 
-            System.Xml.XmlNodeList nodeList = xmlDoc.DocumentElement.ChildNodes;
+            System.Xml.XmlNodeList nodeList = xmlDoc.DocumentElement.SelectNodes("*");
             foreach (System.Xml.XmlElement element in nodeList)
             {
                 if (element.Name == "appSettings")
                 {
-                    System.Xml.XmlNodeList nodeList2 = element.ChildNodes;
+                    System.Xml.XmlNodeList nodeList2 = element.SelectNodes("*");
                     if (nodeList2.Count > 0)
                     {
                         foreach (System.Xml.XmlElement element2 in nodeList2)
@@ -57,7 +60,7 @@ namespace Book
                             {
                                 case "ConnectionString":
                                     System.Xml.XmlAttribute value = element2.Attributes["value"];
-                                    value.Value = "Data Source=" + txtIP.Text.Trim() + ";Initial Catalog=" + txtDB.Text.Trim() + ";User Id=" + txtName.Text.Trim() + ";Password=" + txtPwd.Text.Trim() + ";";
+                                    value.Value = new System.Data.SqlClient.SqlConnectionStringBuilder { DataSource = txtIP.Text.Trim(), InitialCatalog = txtDB.Text.Trim(), UserID = txtName.Text.Trim(), Password = txtPwd.Text.Trim() }.ConnectionString;
                                     break;
                                 default:
                                     break;

@@ -23,12 +23,9 @@ namespace Book.admin
 
         protected void Page_Load(object sender, EventArgs e)
         {
-            if (!IsPostBack)
+            if (Session["LOGIN"] == null)
             {
-                if (Session["LOGIN"] == null)
-                {
-                    Response.Redirect("~/index.aspx");
-                }
+                Response.Redirect("~/index.aspx");
             }
         }
 

@@ -40,6 +40,12 @@ namespace Book.Tests
             Assert.EndsWith("/admin/Main.aspx", LogIn(new Browser()).Url);
             Assert.EndsWith("/admin/index.aspx", LogIn(new Browser(), "wrong").Url);
             Assert.Equal(Site.Root + "index.aspx", new Browser().Get("admin/Main.aspx").Url);
+
+            // A visitor who posts the owner's form back is turned away too, and adds nothing.
+            var owner = new Browser();
+            string title = "外人" + Guid.NewGuid().ToString("N").Substring(0, 6);
+            Assert.Equal(Site.Root + "index.aspx", Add(new Browser(), LogIn(owner), title, "<p>外</p>").Url);
+            Assert.False(Row(owner.Get("admin/Main.aspx"), title).Success);
         }
 
         [Fact]

@@ -69,10 +69,10 @@ namespace Book.Tests
         }
 
         [Fact]
-        public void UnknownAndNonNumericBidShowTheAlerts()
+        public void UnknownAndNonNumericBidShowTheAlertsThenTheContents()
         {
-            Assert.Contains("alert('对不起,找不到该章节,请联系管理员')", new Browser().Get("Book.aspx?BID=999999").Html);
-            Assert.Contains("alert('对不起,请您不要尝试破坏程序')", new Browser().Get("Book.aspx?BID=abc").Html);
+            Assert.Contains("alert('对不起,找不到该章节,请联系管理员');document.location.replace('/index.aspx')", new Browser().Get("Book.aspx?BID=999999").Html);
+            Assert.Contains("alert('对不起,请您不要尝试破坏程序');document.location.replace('/index.aspx')", new Browser().Get("Book.aspx?BID=abc").Html);
         }
 
         [Fact]

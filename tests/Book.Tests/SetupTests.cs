@@ -17,7 +17,20 @@ namespace Book.Tests
         public void InstallWritesTheConnectionStringThenOpensBookSetup()
         {
             Assert.EndsWith("/Default.aspx", site.InstallLanding);
-            Assert.Contains("key=\"ConnectionString\" value=\"Data Source=127.0.0.1,14330;Initial Catalog=Book;User Id=sa;Password=secret;\"", site.Read("web.config"));
+            // The password holds a semicolon, which stays inside its value.
+            Assert.Contains("key=\"ConnectionString\" value=\"Data Source=127.0.0.1,14330;Initial Catalog=Book;User ID=sa;Password=&quot;se;cret&quot;\"", site.Read("web.config"));
+        }
+
+        [Fact]
+        public void SetupPagesOpenOnlyForTheOwnerOnceTheBookIsSetUp()
+        {
+            var visitor = new Browser();
+            Assert.Equal(Site.Root + "index.aspx", visitor.Get("Install.aspx").Url);
+            Assert.Equal(Site.Root + "index.aspx", visitor.Get("Default.aspx").Url);
+            var owner = new Browser();
+            AdminTests.LogIn(owner);
+            Assert.Contains("txtIP", owner.Get("Install.aspx").Html);
+            Assert.Contains("txtBookName", owner.Get("Default.aspx").Html);
         }
 
         [Fact]

@@ -32,7 +32,8 @@ namespace Book.Tests
             WebRoot = Path.Combine(temp, "site");
             CopyTree(Path.Combine(repo, "src"), WebRoot);
             string config = Path.Combine(WebRoot, "web.config");
-            File.WriteAllText(config, File.ReadAllText(config).Replace("\"WebSystemWJT\" value=\"False\"", "\"WebSystemWJT\" value=\"True\""));
+            File.WriteAllText(config, File.ReadAllText(config).Replace("\"WebSystemWJT\" value=\"False\"", "\"WebSystemWJT\" value=\"True\"")
+                .Replace("<appSettings>", "<!-- 设置 --><appSettings><!-- 站点 -->"));
 
             var start = new ProcessStartInfo("bash") { RedirectStandardOutput = true, RedirectStandardError = true };
             foreach (string arg in new[] { Path.Combine(repo, "start.sh"), WebRoot, "18080", "14330", Path.Combine(temp, "data") }) start.ArgumentList.Add(arg);
@@ -45,7 +46,7 @@ namespace Book.Tests
 
             var owner = new Browser();
             InstallLanding = owner.Submit(owner.Get("Install.aspx"), "btnSave",
-                "txtIP", "127.0.0.1,14330", "txtDB", "Book", "txtName", "sa", "txtPwd", "secret").Url;
+                "txtIP", "127.0.0.1,14330", "txtDB", "Book", "txtName", "sa", "txtPwd", "se;cret").Url;
             Settle(60);
             SetupLanding = owner.Submit(owner.Get("Default.aspx"), "btnNew",
                 "txtBookName", "雪中行", "txtZZ", "林中客", "txtBookDesc", "一本关于雪的书", "txtBookKey", "雪,小说",
@@ -61,7 +62,7 @@ namespace Book.Tests
             {
                 try
                 {
-                    if (new Browser().Get("Install.aspx").Html.Contains("txtIP")) return;
+                    if (new Browser().Get("admin/index.aspx").Html.Contains("btndl")) return;
                 }
                 catch (AggregateException) { }
                 if (DateTime.Now > end) lock (log) throw new TimeoutException("the site did not answer:\n" + log);
