@@ -46,7 +46,7 @@ namespace Book
         public static int update(Books bk)
         {
             string sql = "update dbo.BookRead set Btitle=@Btitle,Bcontent=@Bcontent where BID=@BID";
-            DbParameter[] parms = { new SqlParameter("@Btitle", bk.Btitle ?? ""), new SqlParameter("@Bcontent", bk.BContent ?? ""), new SqlParameter("@BID", (object)bk.BID) };
+            DbParameter[] parms = { new SqlParameter("@Btitle", bk.Btitle ?? ""), new SqlParameter("@Bcontent", bk.BContent ?? ""), new SqlParameter("@BID", bk.BID) };
             using (SqlConnection conn = new SqlConnection(ConfigurationManager.AppSettings["ConnectionString"]))
             {
                 return AdoBase.ExecuteNoneQuery(sql, CommandType.Text, parms, conn, null);
@@ -124,18 +124,17 @@ namespace Book
         {
             Books b = null;
             string sql = "select * from dbo.BookRead where BID="+BID;
-            var sid = SqlHelper.ExecuteReader(sql);
-            if (sid.Read())
+            var reader = SqlHelper.ExecuteReader(sql);
+            if (reader.Read())
             {
-                Books book = new Books()
+                b = new Books()
                 {
-                    BID = Convert.ToInt32(sid["BID"]),
-                    Btitle = Convert.ToString(sid["Btitle"]),
-                    BContent = Convert.ToString(sid["BContent"])
+                    BID = Convert.ToInt32(reader["BID"]),
+                    Btitle = Convert.ToString(reader["Btitle"]),
+                    BContent = Convert.ToString(reader["BContent"])
                 };
-                b = book;
             }
-            sid.Close();
+            reader.Close();
             return b;
         }
     }

@@ -33,7 +33,6 @@ namespace Book
         protected void btnSave_Click(object sender, EventArgs e)
         {
             string path = Server.MapPath("web.config");
-            string key;
             System.Xml.XmlDocument xmlDoc = new System.Xml.XmlDocument();
             try
             {
@@ -55,14 +54,10 @@ namespace Book
                     {
                         foreach (System.Xml.XmlElement element2 in nodeList2)
                         {
-                            key = element2.Attributes["key"].InnerXml;
-                            switch (key)
+                            switch (element2.Attributes["key"].InnerXml)
                             {
                                 case "ConnectionString":
-                                    System.Xml.XmlAttribute value = element2.Attributes["value"];
-                                    value.Value = new System.Data.SqlClient.SqlConnectionStringBuilder { DataSource = txtIP.Text.Trim(), InitialCatalog = txtDB.Text.Trim(), UserID = txtName.Text.Trim(), Password = txtPwd.Text.Trim() }.ConnectionString;
-                                    break;
-                                default:
+                                    element2.Attributes["value"].Value = new System.Data.SqlClient.SqlConnectionStringBuilder { DataSource = txtIP.Text.Trim(), InitialCatalog = txtDB.Text.Trim(), UserID = txtName.Text.Trim(), Password = txtPwd.Text.Trim() }.ConnectionString;
                                     break;
                             }
                         }

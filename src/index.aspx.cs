@@ -46,11 +46,9 @@ namespace Book
             IList<Books> list = new List<Books>();
             if (Session["ml"] == null)
             {
-                XmlDocument xmlDoc;
                 string path = Server.MapPath("~/Rss.xml");
-                xmlDoc = new XmlDocument();
+                XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.Load(path);
-                XmlNode node = xmlDoc.SelectSingleNode("rss");
                 XmlNodeList list2 = xmlDoc.SelectNodes("//item");
 
                 foreach (XmlNode li in list2)
