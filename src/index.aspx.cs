@@ -49,9 +49,9 @@ namespace Book
                 string path = Server.MapPath("~/Rss.xml");
                 XmlDocument xmlDoc = new XmlDocument();
                 xmlDoc.Load(path);
-                XmlNodeList list2 = xmlDoc.SelectNodes("//item");
+                XmlNodeList items = xmlDoc.SelectNodes("//item");
 
-                foreach (XmlNode li in list2)
+                foreach (XmlNode li in items)
                 {
                     int Titlepos1 = li.OuterXml.IndexOf("<title>") + 7;
                     string Title = li.OuterXml.Substring(Titlepos1);

@@ -37,30 +37,30 @@ namespace Book.admin
             del();
             string sy = SqlHelper.GetConfigString("WebSystemWJT");
             string url = HttpContext.Current.Request.Url.Host;
-            r(url);
+            Channel(url);
             foreach (Books bk in BookService.selete(""))
             {
                 string path = Server.MapPath("~/Rss.xml");
                 xmlDoc = new XmlDocument();
                 xmlDoc.Load(path);
                 XmlNode node = xmlDoc.SelectSingleNode("rss");
-                XmlNode rss1 = node.SelectSingleNode("channel");
+                XmlNode channel = node.SelectSingleNode("channel");
                 XmlElement item = xmlDoc.CreateElement("item");
 
                 XmlElement title = xmlDoc.CreateElement("title");
                 title.InnerText = bk.Btitle;
                 item.AppendChild(title);
 
-                XmlElement link1 = xmlDoc.CreateElement("link");
+                XmlElement link = xmlDoc.CreateElement("link");
                 if (sy == "True")
                 {
-                    link1.InnerText = "http://" + url + "/book/" + bk.BID + ".html";
+                    link.InnerText = "http://" + url + "/book/" + bk.BID + ".html";
                 }
                 else
                 {
-                    link1.InnerText = "http://" + url + "/Book.aspx?BID=" + bk.BID;
+                    link.InnerText = "http://" + url + "/Book.aspx?BID=" + bk.BID;
                 }
-                item.AppendChild(link1);
+                item.AppendChild(link);
 
                 XmlElement author = xmlDoc.CreateElement("author");
                 author.InnerText = SqlHelper.GetConfigString("BookAuthor");
@@ -81,7 +81,7 @@ namespace Book.admin
                 }
                 item.AppendChild(description);
 
-                rss1.AppendChild(item);
+                channel.AppendChild(item);
 
                 xmlDoc.Save(path);
             }
@@ -90,28 +90,28 @@ namespace Book.admin
         /// <summary>
         /// 创建Rss.xml的channel节点
         /// </summary>
-        public void r(string url)
+        public void Channel(string url)
         {
             string path = Server.MapPath("~/Rss.xml");
             xmlDoc = new XmlDocument();
             xmlDoc.Load(path);
             XmlNode node = xmlDoc.SelectSingleNode("rss");
 
-            XmlElement rss1 = xmlDoc.CreateElement("channel");
+            XmlElement channel = xmlDoc.CreateElement("channel");
 
             XmlElement title = xmlDoc.CreateElement("title");
             title.InnerText = SqlHelper.GetConfigString("BookName") + " - " + SqlHelper.GetConfigString("BookAuthor") + " - 【FENLEREL】单本小说管理系统";
-            rss1.AppendChild(title);
+            channel.AppendChild(title);
 
             XmlElement link = xmlDoc.CreateElement("link");
             link.InnerText = "http://"+url;
-            rss1.AppendChild(link);
+            channel.AppendChild(link);
 
             XmlElement desc = xmlDoc.CreateElement("description");
             desc.InnerText = SqlHelper.GetConfigString("BookDesc");
-            rss1.AppendChild(desc);
+            channel.AppendChild(desc);
 
-            node.AppendChild(rss1);
+            node.AppendChild(channel);
             xmlDoc.Save(path);
         }
         /// <summary>
@@ -125,10 +125,10 @@ namespace Book.admin
                 xmlDoc = new XmlDocument();
                 xmlDoc.Load(path);
                 XmlNode node = xmlDoc.SelectSingleNode("rss");
-                XmlNodeList dd = xmlDoc.SelectNodes("//channel");
-                foreach (XmlNode link in dd)
+                XmlNodeList channels = xmlDoc.SelectNodes("//channel");
+                foreach (XmlNode channel in channels)
                 {
-                    node.RemoveChild(link);
+                    node.RemoveChild(channel);
                 }
                 xmlDoc.Save(path);
             }
